@@ -496,9 +496,9 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
                 {
                     var tcmx = _GetPhasePropertyByName(_aprOverall, FluidPhaseRegime.Overall, "TCMX",
                         _PhasePropertyBasis.Wet);
-                    if (Temperature() > tcmx)
+                    if (Temperature() + 273.15 > tcmx)
                         return Double.NaN;
-                    return _GetPhasePropertyByName(_aprLiquid, FluidPhaseRegime.Liquid, "DHVL", _PhasePropertyBasis.Pure);
+                    return _GetPhasePropertyByName(_aprLiquid, FluidPhaseRegime.Liquid, "DHVL", _PhasePropertyBasis.Pure) / 1000;
                 }
                 catch
                 {
@@ -1349,11 +1349,11 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
 
         private void _ReleaseAll()
         {
-            if (_aprLiquid != null) Marshal.ReleaseComObject(_aprLiquid);
-            if (_aprVapor != null) Marshal.ReleaseComObject(_aprVapor);
-            if (_aprOverall != null) Marshal.ReleaseComObject(_aprOverall);
-            if (_phaseCollection != null) Marshal.ReleaseComObject(_phaseCollection);
-            if (_propSystem != null) Marshal.ReleaseComObject(_propSystem);
+            if (_aprLiquid != null && Marshal.IsComObject(_aprLiquid)) Marshal.ReleaseComObject(_aprLiquid);
+            if (_aprVapor != null && Marshal.IsComObject(_aprVapor)) Marshal.ReleaseComObject(_aprVapor);
+            if (_aprOverall != null && Marshal.IsComObject(_aprOverall)) Marshal.ReleaseComObject(_aprOverall);
+            if (_phaseCollection != null && Marshal.IsComObject(_phaseCollection)) Marshal.ReleaseComObject(_phaseCollection);
+            if (_propSystem != null && Marshal.IsComObject(_propSystem)) Marshal.ReleaseComObject(_propSystem);
             _aprLiquid = null;
             _aprVapor = null;
             _aprOverall = null;

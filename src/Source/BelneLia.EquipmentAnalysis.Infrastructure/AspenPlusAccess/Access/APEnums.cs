@@ -2,7 +2,6 @@ namespace APVCOMLib
 {
     using System.Runtime.InteropServices;
 
-    [TypeIdentifier("7BEB6E40-D9EA-4A55-9EA7-1ABB1AA20762", "APVCOMLib.cDIAGLEVEL")]
     public enum cDIAGLEVEL
     {
         cdlDetailed = 8,
@@ -13,7 +12,6 @@ namespace APVCOMLib
         cdlWarning = 3
     }
 
-    [TypeIdentifier("7BEB6E40-D9EA-4A55-9EA7-1ABB1AA20762", "APVCOMLib.cDIAGTYPE")]
     public enum cDIAGTYPE
     {
         cdtComponents = 3,
@@ -26,7 +24,6 @@ namespace APVCOMLib
         cdtSystem = 0
     }
 
-    [TypeIdentifier("7BEB6E40-D9EA-4A55-9EA7-1ABB1AA20762", "APVCOMLib.cFLASHTYPE")]
     public enum cFLASHTYPE
     {
         cftPQ = 1,
@@ -38,14 +35,12 @@ namespace APVCOMLib
         cftTV = 5
     }
 
-    [TypeIdentifier("7BEB6E40-D9EA-4A55-9EA7-1ABB1AA20762", "APVCOMLib.cHBASE")]
     public enum cHBASE
     {
         chbComponent,
         chbElement
     }
 
-    [TypeIdentifier("7BEB6E40-D9EA-4A55-9EA7-1ABB1AA20762", "APVCOMLib.cPHASELABEL")]
     public enum cPHASELABEL
     {
         cplAqueous = 7,
@@ -58,7 +53,6 @@ namespace APVCOMLib
         cplVapor = 1
     }
 
-    [TypeIdentifier("7BEB6E40-D9EA-4A55-9EA7-1ABB1AA20762", "APVCOMLib.cPHASEVARIABLE")]
     public enum cPHASEVARIABLE
     {
         cpvAMW = 0x10,
@@ -94,7 +88,6 @@ namespace APVCOMLib
         cpvVfrac = 8
     }
 
-    [TypeIdentifier("7BEB6E40-D9EA-4A55-9EA7-1ABB1AA20762", "APVCOMLib.cVALIDPHASE")]
     public enum cVALIDPHASE
     {
         cvpLiquidDirtyWater = 8,

@@ -1,0 +1,11 @@
+namespace PSVSizingEngine
+{
+    public enum FluidPhaseRegime
+    {
+        Liquid,
+        Vapor,
+        PseudoVapor,
+        TwoPhase,
+        Overall
+    }
+}

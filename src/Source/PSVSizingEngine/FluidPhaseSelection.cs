@@ -1,0 +1,9 @@
+namespace PSVSizingEngine
+{
+    public enum FluidPhaseSelection
+    {
+        Vapor,
+        Liquid,
+        Overall
+    }
+}
