@@ -71,6 +71,7 @@ namespace AspenPlusProperties.Tests
             Assert.Equal(1, fluid.NumberOfComponents());
             Assert.Equal(-23.15, fluid.Temperature(), 6);
             fluid.Dispose();
+            Assert.False(fluid.ResetFluid());
         }
 
         [Fact]
@@ -119,6 +120,13 @@ namespace AspenPlusProperties.Tests
             Assert.True(t < T0);
             Assert.True(fluid.IsentropicFlashFire(100));
             Assert.True(fluid.Temperature() < t);
+
+            // The entropy stored from a chosen phase is the one flashed.
+            fluid = TwoPhase();
+            Double vaporEntropy = fluid.VaporMassEntropy() * fluid.VaporMolecularWeight();
+            Assert.True(fluid.StoreFireFractions(FluidPhaseSelection.Vapor));
+            Assert.True(fluid.IsentropicFlash(P0));
+            Assert.Equal(vaporEntropy, fluid.OverallMassEntropy() * fluid.OverallMolecularWeight(), 4);
         }
 
         [Fact]
@@ -144,6 +152,8 @@ namespace AspenPlusProperties.Tests
             Assert.Equal(P0, fluid.Pressure(), 3);
             Assert.True(fluid.TVFlashOverall(T0, 0.0));
             Assert.True(fluid.Pressure() > P0);
+            // A vapor fraction of 2 has no solution.
+            Assert.False(fluid.TVFlash(T0, 2.0));
         }
 
         [Fact]

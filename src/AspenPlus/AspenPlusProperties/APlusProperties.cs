@@ -127,6 +127,7 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
         private void _Initialize(String path)
         {
             _path = path;
+            disposedValue = false;
             _lastNumComp = null;
             _lastComposition = null;
             _lastComponentNames = null;
@@ -534,8 +535,8 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
 
                 _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvPressure, tempTemp2, 1);
                 _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvVfrac, new double[] { vaporFrac }, 1);
-                _propSystem.CalcPhaseEquilibrium1(_phaseCollection, cFLASHTYPE.cftPV, cVALIDPHASE.cvpVaporLiquid,
-                    AT_IMISS, AT_RMISS);
+                if (_propSystem.CalcPhaseEquilibrium1(_phaseCollection, cFLASHTYPE.cftPV, cVALIDPHASE.cvpVaporLiquid,
+                    AT_IMISS, AT_RMISS) != S_OK) return Double.NaN;
 
                 // now I want to store H and T from this flash calculation.
                 double[] tempEnthalpyFinal = new double[1];
@@ -544,14 +545,14 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
                 _aprOverall.GetRealPhaseVariable(cPHASEVARIABLE.cpvTemperature, tempTemp3, 1);
 
                 // Set this liquid composition as the second flash value for calculation.
-                _SetCompositionByPhase(_aprLiquid);
+                if (!_SetCompositionByPhase(_aprLiquid)) return Double.NaN;
 
                 // Now I set the original pressure and calculation results from the previous step
                 // and switch to the boiling point calculation.
                 _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvPressure, tempTemp2, 1);
                 _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvTemperature, tempTemp3, 1);
-                _propSystem.CalcPhaseEquilibrium1(_phaseCollection, cFLASHTYPE.cftTP, cVALIDPHASE.cvpVaporLiquid,
-                    AT_IMISS, AT_RMISS);
+                if (_propSystem.CalcPhaseEquilibrium1(_phaseCollection, cFLASHTYPE.cftTP, cVALIDPHASE.cvpVaporLiquid,
+                    AT_IMISS, AT_RMISS) != S_OK) return Double.NaN;
 
                 // Store the normal boiling point results.
                 double[] enthalpyResults = new double[1];
@@ -562,8 +563,8 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
                 // Flash the liquid composition again at the original temperature and pressure.
                 _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvPressure, tempTemp2, 1);
                 _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvTemperature, tempTemp, 1);
-                _propSystem.CalcPhaseEquilibrium1(_phaseCollection, cFLASHTYPE.cftTP, cVALIDPHASE.cvpVaporLiquid,
-                    AT_IMISS, AT_RMISS);
+                if (_propSystem.CalcPhaseEquilibrium1(_phaseCollection, cFLASHTYPE.cftTP, cVALIDPHASE.cvpVaporLiquid,
+                    AT_IMISS, AT_RMISS) != S_OK) return Double.NaN;
 
                 double[] tempEnthalpyResults = new double[1];
                 double[] tempVfracResults = new double[1];
@@ -678,7 +679,9 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
             var cpv = VaporMassHeatCapacity();
             var cpl = LiquidMassHeatCapacity();
             var molWt = OverallMolecularWeight();
-            return (fvap * cpv * vaporMolWt + (1.0 - fvap) * cpl * liquidMolWt) / molWt;
+            // An absent phase adds nothing, though its properties are NaN.
+            return ((fvap > 0.0 ? fvap * cpv * vaporMolWt : 0.0)
+                + (fvap < 1.0 ? (1.0 - fvap) * cpl * liquidMolWt : 0.0)) / molWt;
         }
 
         public Double OverallMolecularWeight()
@@ -1172,6 +1175,7 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
                 cPHASEVARIABLE pressure = cPHASEVARIABLE.cpvPressure;
                 pout = pout * 1000;
                 _aprOverall.SetRealPhaseVariable(pressure, new double[] { pout }, 1);
+                _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvEntropy, new double[] { _storedEntropy.Value }, 1);
 
                 return _ExecFlash(flash);
             }
@@ -1331,7 +1335,7 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
                 t = t + 273.15;
                 _aprOverall.SetRealPhaseVariable(temperature, new double[] { t }, 1);
                 _aprOverall.SetRealPhaseVariable(vFraction, new double[] { Vf }, 1);
-                _ExecFlash(flash); // The flash result is not checked.
+                if (!_ExecFlash(flash)) return false;
             }
             catch
             {
