@@ -184,7 +184,7 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
                 var resultArray = new double[compactComposition.Count];
                 var sAmwProperty = "MW".PadRight(8);
                 sbyte[] sAmw = Encoding.ASCII.GetBytes(sAmwProperty).Select(b => (sbyte)b).ToArray();
-                _propSystem.GetPropSetProperty(sAmw, _initTemp.GetValueOrDefault(), _initPress.GetValueOrDefault(), compactComposition.Count, compactComposition.ToArray(), compactPosition.ToArray(), cVALIDPHASE.cvpVaporLiquid, 0, 5, resultArray);
+                _propSystem.GetPropSetProperty(sAmw, _initTemp.GetValueOrDefault(), _initPress.GetValueOrDefault(), compactComposition.Count, compactComposition.ToArray(), compactPosition.ToArray(), cVALIDPHASE.cvpVaporLiquid, (Int32)_PhasePropertyBasis.Pure, (Int32)cPHASELABEL.cplOverall, resultArray);
                 for (int i = 0; i < compactComposition.Count; i++)
                 {
                     _compMolWt[compactPosition[i] - 1] = resultArray[i];
@@ -259,16 +259,16 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
                 switch (phaseValue)
                 {
                     case FluidPhaseRegime.Liquid:
-                        phase = 2;
+                        phase = (Int32)cPHASELABEL.cplLiquid;
                         validPhase = cVALIDPHASE.cvpLiquidOnly;
                         break;
                     case FluidPhaseRegime.Vapor:
                     case FluidPhaseRegime.PseudoVapor:
-                        phase = 1;
+                        phase = (Int32)cPHASELABEL.cplVapor;
                         validPhase = cVALIDPHASE.cvpVaporOnly;
                         break;
                     case FluidPhaseRegime.Overall:
-                        phase = 5;
+                        phase = (Int32)cPHASELABEL.cplOverall;
                         validPhase = cVALIDPHASE.cvpVaporLiquid;
                         break;
                     default:
