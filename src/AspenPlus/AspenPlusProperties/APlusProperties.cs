@@ -134,15 +134,15 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
             _lastPhaseCompositions.Clear();
 
             const string function = "GetPropSystem";
-            CxvActionResult result = CxsCaseHelper.MyDataProvider.InvokeAction(path, "SendMessage", false, function);
-            _propSystem = (APVPropSystem)result.Result;
+            CxvActionResult propSystemResult = CxsCaseHelper.MyDataProvider.InvokeAction(path, "SendMessage", false, function);
+            _propSystem = (APVPropSystem)propSystemResult.Result;
             // Clone the diagnostic level settings before changing anything.
             _GetDiagnosticLevels();
 
             const string function2 = "GetPhaseCollection";
-            CxvActionResult result2 = CxsCaseHelper.MyDataProvider.InvokeAction(path, "SendMessage", false, function2);
+            CxvActionResult phaseCollectionResult = CxsCaseHelper.MyDataProvider.InvokeAction(path, "SendMessage", false, function2);
             _propSystem.SetHBase(cHBASE.chbElement);
-            if (!result2.Succeeded)
+            if (!phaseCollectionResult.Succeeded)
             {
                 _initComp = null;
                 _initNumComp = 0;
@@ -150,7 +150,7 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
                 return;
             }
             // Store initial temperature to reset for next use.
-            _phaseCollection = (APVPhaseCollection)result2.Result;
+            _phaseCollection = (APVPhaseCollection)phaseCollectionResult.Result;
             _aprOverall = _phaseCollection.GetPhaseReference(cPHASELABEL.cplOverall);
             _aprLiquid = _phaseCollection.GetPhaseReference(cPHASELABEL.cplLiquid);
             _aprVapor = _phaseCollection.GetPhaseReference(cPHASELABEL.cplVapor);
@@ -509,18 +509,18 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
 
 
             // Calculate normal boiling point from overall 
-            double[] tempTemp = new double[1];
-            double[] tempTemp2 = new double[1];
-            double[] hgivenTV = new double[1];
+            double[] originalTemperature = new double[1];
+            double[] originalPressure = new double[1];
+            double[] originalEnthalpy = new double[1];
 
             try
             {
                 // Store the overall temperature, pressure and enthalpy so the
                 // original state can be restored afterwards.
-                _aprOverall.GetRealPhaseVariable(cPHASEVARIABLE.cpvTemperature, tempTemp, 1);
-                _aprOverall.GetRealPhaseVariable(cPHASEVARIABLE.cpvPressure, tempTemp2, 1);
-                _aprOverall.GetRealPhaseVariable(cPHASEVARIABLE.cpvEnthalpy, hgivenTV, 1);
-                if (tempTemp2[0] == AT_RMISS || hgivenTV[0] == AT_RMISS) return Double.NaN;
+                _aprOverall.GetRealPhaseVariable(cPHASEVARIABLE.cpvTemperature, originalTemperature, 1);
+                _aprOverall.GetRealPhaseVariable(cPHASEVARIABLE.cpvPressure, originalPressure, 1);
+                _aprOverall.GetRealPhaseVariable(cPHASEVARIABLE.cpvEnthalpy, originalEnthalpy, 1);
+                if (originalPressure[0] == AT_RMISS || originalEnthalpy[0] == AT_RMISS) return Double.NaN;
             }
             catch
             {
@@ -530,27 +530,27 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
             try
             {
                 // this will need to be assigned P, and Vfrac over one flash calculation.
-                double enthalpyOriginal = hgivenTV[0];
+                double enthalpyOriginal = originalEnthalpy[0];
                 double vaporFrac = Math.Min(VaporFraction() + 0.01, 1.0);
 
-                _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvPressure, tempTemp2, 1);
+                _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvPressure, originalPressure, 1);
                 _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvVfrac, new double[] { vaporFrac }, 1);
                 if (_propSystem.CalcPhaseEquilibrium1(_phaseCollection, cFLASHTYPE.cftPV, cVALIDPHASE.cvpVaporLiquid,
                     AT_IMISS, AT_RMISS) != S_OK) return Double.NaN;
 
                 // now I want to store H and T from this flash calculation.
-                double[] tempEnthalpyFinal = new double[1];
-                double[] tempTemp3 = new double[1];
-                _aprOverall.GetRealPhaseVariable(cPHASEVARIABLE.cpvEnthalpy, tempEnthalpyFinal, 1);
-                _aprOverall.GetRealPhaseVariable(cPHASEVARIABLE.cpvTemperature, tempTemp3, 1);
+                double[] pvFlashEnthalpy = new double[1];
+                double[] pvFlashTemperature = new double[1];
+                _aprOverall.GetRealPhaseVariable(cPHASEVARIABLE.cpvEnthalpy, pvFlashEnthalpy, 1);
+                _aprOverall.GetRealPhaseVariable(cPHASEVARIABLE.cpvTemperature, pvFlashTemperature, 1);
 
                 // Set this liquid composition as the second flash value for calculation.
                 if (!_SetCompositionByPhase(_aprLiquid)) return Double.NaN;
 
                 // Now I set the original pressure and calculation results from the previous step
                 // and switch to the boiling point calculation.
-                _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvPressure, tempTemp2, 1);
-                _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvTemperature, tempTemp3, 1);
+                _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvPressure, originalPressure, 1);
+                _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvTemperature, pvFlashTemperature, 1);
                 if (_propSystem.CalcPhaseEquilibrium1(_phaseCollection, cFLASHTYPE.cftTP, cVALIDPHASE.cvpVaporLiquid,
                     AT_IMISS, AT_RMISS) != S_OK) return Double.NaN;
 
@@ -561,8 +561,8 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
                 _aprOverall.GetRealPhaseVariable(cPHASEVARIABLE.cpvVfrac, vfracResults, 1);
 
                 // Flash the liquid composition again at the original temperature and pressure.
-                _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvPressure, tempTemp2, 1);
-                _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvTemperature, tempTemp, 1);
+                _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvPressure, originalPressure, 1);
+                _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvTemperature, originalTemperature, 1);
                 if (_propSystem.CalcPhaseEquilibrium1(_phaseCollection, cFLASHTYPE.cftTP, cVALIDPHASE.cvpVaporLiquid,
                     AT_IMISS, AT_RMISS) != S_OK) return Double.NaN;
 
@@ -572,11 +572,11 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
                 _aprOverall.GetRealPhaseVariable(cPHASEVARIABLE.cpvVfrac, tempVfracResults, 1);
 
                 // set the results to return to calculate heat of vaporization
-                double value1 = tempEnthalpyFinal[0] - enthalpyOriginal;
-                double value2 = (tempEnthalpyResults[0] - enthalpyResults[0]) * ((1.0 - vaporFrac));
-                double value3 = (value1 + value2) / 1000;
-                _hvap = value3;
-                return value3;
+                double flashEnthalpyChange = pvFlashEnthalpy[0] - enthalpyOriginal;
+                double liquidSensibleHeat = (tempEnthalpyResults[0] - enthalpyResults[0]) * ((1.0 - vaporFrac));
+                double heatOfVaporization = (flashEnthalpyChange + liquidSensibleHeat) / 1000;
+                _hvap = heatOfVaporization;
+                return heatOfVaporization;
             }
             catch
             {
@@ -587,8 +587,8 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
                 // return everything to original state.
                 _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvMoleFracs, _lastComposition,
                     _lastNumComp.GetValueOrDefault());
-                _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvPressure, tempTemp2, 1);
-                _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvEnthalpy, hgivenTV, 1);
+                _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvPressure, originalPressure, 1);
+                _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvEnthalpy, originalEnthalpy, 1);
                 _propSystem.CalcPhaseEquilibrium1(_phaseCollection, cFLASHTYPE.cftPQ, cVALIDPHASE.cvpVaporLiquid,
                     AT_IMISS, AT_RMISS);
             }
@@ -1007,42 +1007,42 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
             if (_aprVapor == null) return false;
             if (_aprLiquid == null) return false;
 
-            var intarr1 = new int[1];
-            var intarr2 = new int[1];
-            var intarr3 = new int[1];
+            var overallNumComps = new int[1];
+            var liquidNumComps = new int[1];
+            var vaporNumComps = new int[1];
 
             try
             {
-                _aprOverall.GetIntegerPhaseVariable(cPHASEVARIABLE.cpvNumComp, intarr1, 1);
-                if (intarr1[0] == AT_IMISS) return false;
-                _aprVapor.GetIntegerPhaseVariable(cPHASEVARIABLE.cpvNumComp, intarr3, 1);
-                if (intarr3[0] == AT_IMISS) return false;
-                _aprLiquid.GetIntegerPhaseVariable(cPHASEVARIABLE.cpvNumComp, intarr2, 1);
-                if (intarr2[0] == AT_IMISS) return false;
-                if (intarr1[0] != intarr3[0] || intarr1[0] != intarr2[0]) return false;
+                _aprOverall.GetIntegerPhaseVariable(cPHASEVARIABLE.cpvNumComp, overallNumComps, 1);
+                if (overallNumComps[0] == AT_IMISS) return false;
+                _aprVapor.GetIntegerPhaseVariable(cPHASEVARIABLE.cpvNumComp, vaporNumComps, 1);
+                if (vaporNumComps[0] == AT_IMISS) return false;
+                _aprLiquid.GetIntegerPhaseVariable(cPHASEVARIABLE.cpvNumComp, liquidNumComps, 1);
+                if (liquidNumComps[0] == AT_IMISS) return false;
+                if (overallNumComps[0] != vaporNumComps[0] || overallNumComps[0] != liquidNumComps[0]) return false;
 
-                double[] v = new double[intarr3[0]];
-                double[] l = new double[intarr2[0]];
-                _aprVapor.GetRealPhaseVariable(cPHASEVARIABLE.cpvMoleFracs, v, intarr3[0]);
-                _aprLiquid.GetRealPhaseVariable(cPHASEVARIABLE.cpvMoleFracs, l, intarr2[0]);
+                double[] v = new double[vaporNumComps[0]];
+                double[] l = new double[liquidNumComps[0]];
+                _aprVapor.GetRealPhaseVariable(cPHASEVARIABLE.cpvMoleFracs, v, vaporNumComps[0]);
+                _aprLiquid.GetRealPhaseVariable(cPHASEVARIABLE.cpvMoleFracs, l, liquidNumComps[0]);
 
-                FluidPhaseRegime fvap = PSVDictionaries.GetPhaseFromVaporFraction(VF);
-                if (fvap == FluidPhaseRegime.Vapor)
+                FluidPhaseRegime phase = PSVDictionaries.GetPhaseFromVaporFraction(VF);
+                if (phase == FluidPhaseRegime.Vapor)
                 {
-                    _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvMoleFracs, v, intarr3[0]);
+                    _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvMoleFracs, v, vaporNumComps[0]);
                 }
-                else if (fvap == FluidPhaseRegime.Liquid)
+                else if (phase == FluidPhaseRegime.Liquid)
                 {
-                    _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvMoleFracs, l, intarr2[0]);
+                    _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvMoleFracs, l, liquidNumComps[0]);
                 }
                 else
                 {
-                    double[] res = new double[intarr1[0]];
-                    for (int i = 0; i < intarr1[0]; i++)
+                    double[] res = new double[overallNumComps[0]];
+                    for (int i = 0; i < overallNumComps[0]; i++)
                     {
                         res[i] = v[i] * VF + l[i] * (1.0 - VF);
                     }
-                    _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvMoleFracs, res, intarr1[0]);
+                    _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvMoleFracs, res, overallNumComps[0]);
                 }
             }
 
