@@ -133,14 +133,12 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
             _lastComponentNames = null;
             _lastPhaseCompositions.Clear();
 
-            const string function = "GetPropSystem";
-            CxvActionResult propSystemResult = CxsCaseHelper.MyDataProvider.InvokeAction(path, "SendMessage", false, function);
+            CxvActionResult propSystemResult = CxsCaseHelper.MyDataProvider.InvokeAction(path, "SendMessage", false, "GetPropSystem");
             _propSystem = (APVPropSystem)propSystemResult.Result;
             // Clone the diagnostic level settings before changing anything.
             _GetDiagnosticLevels();
 
-            const string function2 = "GetPhaseCollection";
-            CxvActionResult phaseCollectionResult = CxsCaseHelper.MyDataProvider.InvokeAction(path, "SendMessage", false, function2);
+            CxvActionResult phaseCollectionResult = CxsCaseHelper.MyDataProvider.InvokeAction(path, "SendMessage", false, "GetPhaseCollection");
             _propSystem.SetHBase(cHBASE.chbElement);
             if (!phaseCollectionResult.Succeeded)
             {
@@ -168,8 +166,7 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
                 _initComp = new double[intArray[0]];
                 _aprOverall.GetRealPhaseVariable(cPHASEVARIABLE.cpvMoleFracs, _initComp, intArray[0]);
 
-                intArray = new int[intArray[0]];
-                _compMolWt = new double[intArray.Length];
+                _compMolWt = new double[intArray[0]];
 
                 // GetPropSetProperty() will not work after a NaN molecular weight is sent to it.
                 // This will avoid that issue in the case of inert components.
@@ -530,7 +527,6 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
             try
             {
                 // this will need to be assigned P, and Vfrac over one flash calculation.
-                double enthalpyOriginal = originalEnthalpy[0];
                 double vaporFrac = Math.Min(VaporFraction() + 0.01, 1.0);
 
                 _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvPressure, originalPressure, 1);
@@ -572,8 +568,8 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
                 _aprOverall.GetRealPhaseVariable(cPHASEVARIABLE.cpvVfrac, tempVfracResults, 1);
 
                 // set the results to return to calculate heat of vaporization
-                double flashEnthalpyChange = pvFlashEnthalpy[0] - enthalpyOriginal;
-                double liquidSensibleHeat = (tempEnthalpyResults[0] - enthalpyResults[0]) * ((1.0 - vaporFrac));
+                double flashEnthalpyChange = pvFlashEnthalpy[0] - originalEnthalpy[0];
+                double liquidSensibleHeat = (tempEnthalpyResults[0] - enthalpyResults[0]) * (1.0 - vaporFrac);
                 double heatOfVaporization = (flashEnthalpyChange + liquidSensibleHeat) / 1000;
                 _hvap = heatOfVaporization;
                 return heatOfVaporization;
@@ -1152,12 +1148,10 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
             if (Double.IsNaN(pout) || Double.IsInfinity(pout)) return false;
             try
             {
-                cFLASHTYPE flash = cFLASHTYPE.cftPQ;
-                cPHASEVARIABLE pressure = cPHASEVARIABLE.cpvPressure;
                 pout = pout * 1000;
-                _aprOverall.SetRealPhaseVariable(pressure, new double[] { pout }, 1);
+                _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvPressure, new double[] { pout }, 1);
 
-                return _ExecFlash(flash);
+                return _ExecFlash(cFLASHTYPE.cftPQ);
             }
             catch
             {
@@ -1171,13 +1165,11 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
 
             try
             {
-                cFLASHTYPE flash = cFLASHTYPE.cftPS;
-                cPHASEVARIABLE pressure = cPHASEVARIABLE.cpvPressure;
                 pout = pout * 1000;
-                _aprOverall.SetRealPhaseVariable(pressure, new double[] { pout }, 1);
+                _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvPressure, new double[] { pout }, 1);
                 _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvEntropy, new double[] { _storedEntropy.Value }, 1);
 
-                return _ExecFlash(flash);
+                return _ExecFlash(cFLASHTYPE.cftPS);
             }
             catch
             {
@@ -1193,15 +1185,12 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
         {
             try
             {
-                cFLASHTYPE flash = cFLASHTYPE.cftPS;
-                cPHASEVARIABLE pressure = cPHASEVARIABLE.cpvPressure;
-                cPHASEVARIABLE entropy = cPHASEVARIABLE.cpvEntropy;
                 pout = pout * 1000;
                 s = s * 1000;
-                _aprOverall.SetRealPhaseVariable(pressure, new double[] { pout }, 1);
-                _aprOverall.SetRealPhaseVariable(entropy, new double[] { s }, 1);
+                _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvPressure, new double[] { pout }, 1);
+                _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvEntropy, new double[] { s }, 1);
 
-                return _ExecFlash(flash);
+                return _ExecFlash(cFLASHTYPE.cftPS);
             }
             catch
             {
@@ -1216,16 +1205,11 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
         {
             try
             {
-                cFLASHTYPE flash = cFLASHTYPE.cftPV;
-                cPHASEVARIABLE pressure = cPHASEVARIABLE.cpvPressure;
-                cPHASEVARIABLE vFraction = cPHASEVARIABLE.cpvVfrac;
-
-
                 P = P * 1000;
-                _aprOverall.SetRealPhaseVariable(pressure, new double[] { P }, 1);
-                _aprOverall.SetRealPhaseVariable(vFraction, new double[] { Vf }, 1);
+                _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvPressure, new double[] { P }, 1);
+                _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvVfrac, new double[] { Vf }, 1);
 
-                return _ExecFlash(flash);
+                return _ExecFlash(cFLASHTYPE.cftPV);
             }
             catch
             {
@@ -1258,16 +1242,13 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
 
             try
             {
-                cFLASHTYPE flash = cFLASHTYPE.cftPQ;
-                cPHASEVARIABLE pressure = cPHASEVARIABLE.cpvPressure;
-                cPHASEVARIABLE enthalpy = cPHASEVARIABLE.cpvEnthalpy;
                 pout = pout * 1000;
                 h = h * 1000;
                 _aprOverall = _phaseCollection.GetPhaseReference(cPHASELABEL.cplOverall);
-                _aprOverall.SetRealPhaseVariable(pressure, new double[] { pout }, 1);
-                _aprOverall.SetRealPhaseVariable(enthalpy, new double[] { h }, 1);
+                _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvPressure, new double[] { pout }, 1);
+                _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvEnthalpy, new double[] { h }, 1);
 
-                return _ExecFlash(flash);
+                return _ExecFlash(cFLASHTYPE.cftPQ);
             }
             catch
             {
@@ -1289,16 +1270,12 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
             if (_aprOverall == null) return false;
             try
             {
-                cFLASHTYPE flash = cFLASHTYPE.cftTP;
-                cPHASEVARIABLE temperature = cPHASEVARIABLE.cpvTemperature;
-                cPHASEVARIABLE pressure = cPHASEVARIABLE.cpvPressure;
-                
                 t = t + 273.15;
                 
                 p = p * 1000;
-                _aprOverall.SetRealPhaseVariable(temperature, new double[] { t }, 1);
-                _aprOverall.SetRealPhaseVariable(pressure, new double[] { p }, 1);
-                return _ExecFlash(flash);
+                _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvTemperature, new double[] { t }, 1);
+                _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvPressure, new double[] { p }, 1);
+                return _ExecFlash(cFLASHTYPE.cftTP);
             }
             catch
             {
@@ -1329,13 +1306,10 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
         {
             try
             {
-                cFLASHTYPE flash = cFLASHTYPE.cftTV;
-                cPHASEVARIABLE temperature = cPHASEVARIABLE.cpvTemperature;
-                cPHASEVARIABLE vFraction = cPHASEVARIABLE.cpvVfrac;
                 t = t + 273.15;
-                _aprOverall.SetRealPhaseVariable(temperature, new double[] { t }, 1);
-                _aprOverall.SetRealPhaseVariable(vFraction, new double[] { Vf }, 1);
-                if (!_ExecFlash(flash)) return false;
+                _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvTemperature, new double[] { t }, 1);
+                _aprOverall.SetRealPhaseVariable(cPHASEVARIABLE.cpvVfrac, new double[] { Vf }, 1);
+                if (!_ExecFlash(cFLASHTYPE.cftTV)) return false;
             }
             catch
             {
