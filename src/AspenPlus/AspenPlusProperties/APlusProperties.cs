@@ -865,8 +865,8 @@ namespace BelneLia.EquipmentAnalysis.Properties.AspenPlus
         // Ratio of Vapor Heat Capacity and Vapor Heat Capacity at Constant Volume
         public Double Cp_Cv_SemiIdeal()
         {
-            var cpig = _GetPhasePropertyByName(_aprVapor, FluidPhaseRegime.Vapor, "CPMX", _PhasePropertyBasis.Wet);
-            return cpig / (cpig - R);
+            var cp = _GetPhasePropertyByName(_aprVapor, FluidPhaseRegime.Vapor, "CPMX", _PhasePropertyBasis.Wet);
+            return cp / (cp - R);
         }
         // Critical Pressure Used Only for Vapor Phase
         // Not well defined for mixtures.

@@ -1,7 +1,5 @@
 namespace APVCOMLib
 {
-    using System.Runtime.InteropServices;
-
     public enum cDIAGLEVEL
     {
         cdlDetailed = 8,
