@@ -234,14 +234,14 @@ namespace AspenPlus
                 {
                     x[positions[i] - 1] = composition[i];
                 }
-                results[0] = Property(name, temperature, pressure, x, phase == 1);
+                results[0] = Property(name, temperature, pressure, x, phase == (Int32)cPHASELABEL.cplVapor);
                 return S_OK;
             }
             for (int i = 0; i < count; i++)
             {
                 var pure = new Double[_components.Length];
                 pure[positions[i] - 1] = 1;
-                results[i] = Property(name, temperature, pressure, pure, phase == 1);
+                results[i] = Property(name, temperature, pressure, pure, phase == (Int32)cPHASELABEL.cplVapor);
             }
             return S_OK;
         }
